@@ -1,0 +1,10 @@
+namespace BusinessEntities.TransverseEntities
+{
+    public class AppUserInfosEntity : UserInfosEntity
+    {
+        public AppUserInfosEntity()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace BusinessEntities.TransverseEntities
+{
+    public class BetaTesterInfosDataEntity : UserInfosEntity
+    {
+        public BetaTesterInfosDataEntity()
+            : base()
+        {
+
+        }
+    }
+}
