@@ -163,7 +163,7 @@ namespace Home.ViewModels
                     CommandEnabled = true;
 
                     // LOG
-                    LoggerService.Log(LogModule.Home, LogType.Information, "Download new version done.");
+                    LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Download new version done.");
                 }
                 else
                 {
@@ -180,7 +180,7 @@ namespace Home.ViewModels
                     CommandEnabled = true;
 
                     // LOG
-                    LoggerService.Log(LogModule.Home, LogType.Error, string.Format("Error to download new version : {0}", ex.Message));
+                    LoggerService.Log(LogModule.KERNEL, LogType.ERROR, string.Format("Error to download new version : {0}", ex.Message));
                 }
                 catch (Exception) { }
             }
@@ -203,7 +203,7 @@ namespace Home.ViewModels
             catch (Exception ex)
             {
                 // LOG
-                LoggerService.Log(LogModule.Home, LogType.Error, string.Format("Error to launch process of new version installer (setup filepath : [{0}]) : {1}", _installerLocalPath, ex.Message));
+                LoggerService.Log(LogModule.KERNEL, LogType.ERROR, string.Format("Error to launch process of new version installer (setup filepath : [{0}]) : {1}", _installerLocalPath, ex.Message));
             }
         }
 

@@ -1034,7 +1034,7 @@ namespace Home.ViewModels
         {
             try
             {
-                LoggerService.Log(LogModule.KERNEL, LogType.INFO, string.Format("Download new version starts ({0}).", webUpdateVersionNum));
+                LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, string.Format("Download new version starts ({0}).", webUpdateVersionNum));
 
                 AppUpdateViewModel vm = new AppUpdateViewModel(webUpdateVersionNum, appUpdateFolderUriIndex);
                 AppUpdateView view = new AppUpdateView() { DataContext = vm };
@@ -1042,7 +1042,7 @@ namespace Home.ViewModels
             }
             catch (Exception ex)
             {
-                LoggerService.Log(LogModule.KERNEL, LogType.FAIL, string.Format("Error to launch the download of new version ({0}) : {1}", webUpdateVersionNum, ex.Message));
+                LoggerService.Log(LogModule.KERNEL, LogType.ERROR, string.Format("Error to launch the download of new version ({0}) : {1}", webUpdateVersionNum, ex.Message));
             }
         }
 
@@ -1057,7 +1057,7 @@ namespace Home.ViewModels
             if (webcamBlackList != null)
             {
                 var blackListInfo = webcamBlackList.Value;
-                if (blackListInfo.Key == BlackListType.BLOCKED)
+                if (blackListInfo.Key == BlackListType.BLOCKING)
                 {
                     this._canGoToWebcamCase = false;
                 }
@@ -1099,7 +1099,7 @@ namespace Home.ViewModels
                 // Activation du voile gris
                 this.IsGrayVeilVisible = true;
 
-                LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key checking started.");
+                LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key checking started.");
 
                 this.IsFullVersionNotActivated = true;
 
@@ -1115,7 +1115,7 @@ namespace Home.ViewModels
                     case ActivationKeyValidationResult.VALIDATED_WITH_LOCAL_PROCESS:
                         {
                             this.IsFullVersionNotActivated = false;
-                            LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated.");
                         }
                         break;
                     case ActivationKeyValidationResult.VALIDATED_FOR_OTHER_USER:
@@ -1123,20 +1123,20 @@ namespace Home.ViewModels
                             MyMessageBox messageBox = new MyMessageBox(ResourceDictionaryHelper.GetResourceString("actbMessageValidatedForOtherUser"), ResourceDictionaryHelper.GetResourceString("actbCaption"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             messageBox.ShowDialog();
                             this.IsFullVersionNotActivated = false;
-                            LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated, but already used by an other user.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated, but already used by an other user.");
                         }
                         break;
                     case ActivationKeyValidationResult.NOT_VALIDATED:
                     default:
                         {
-                            LoggerService.Log(LogModule.KERNEL, LogType.FAIL, "Activation Key not validated.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.ERROR, "Activation Key not validated.");
 
                             // Affichage de la boite d'activation
                             ActivationBox activationBox = new ActivationBox(this._currentUser, this._isBetaTestMode);
                             activationBox.ShowDialog();
                             this._currentUser = !this._isBetaTestMode ? this._transverseLogic.GetUserInfos() : this._transverseLogic.GetBetaTesterInfos();
 
-                            LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key new checking started.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key new checking started.");
 
                             this.IsFullVersionNotActivated = true;
 
@@ -1154,18 +1154,18 @@ namespace Home.ViewModels
                                 case ActivationKeyValidationResult.VALIDATED:
                                 case ActivationKeyValidationResult.VALIDATED_WITH_LOCAL_PROCESS:
                                     {
-                                        LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated.");
+                                        LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated.");
                                     }
                                     break;
                                 case ActivationKeyValidationResult.VALIDATED_FOR_OTHER_USER:
                                     {
-                                        LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated, but already used by an other user.");
+                                        LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated, but already used by an other user.");
                                     }
                                     break;
                                 case ActivationKeyValidationResult.NOT_VALIDATED:
                                 default:
                                     {
-                                        LoggerService.Log(LogModule.KERNEL, LogType.FAIL, "Activation Key not validated.");
+                                        LoggerService.Log(LogModule.KERNEL, LogType.ERROR, "Activation Key not validated.");
                                     }
                                     break;
                             }
@@ -1173,11 +1173,11 @@ namespace Home.ViewModels
                         break;
                 }
 
-                LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key checking finished.");
+                LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key checking finished.");
             }
             catch (Exception ex)
             {
-                LoggerService.Log(LogModule.KERNEL, LogType.FAIL, string.Format("Error to check activation key : {0}", ex.Message));
+                LoggerService.Log(LogModule.KERNEL, LogType.ERROR, string.Format("Error to check activation key : {0}", ex.Message));
             }
             finally
             {
@@ -1205,7 +1205,7 @@ namespace Home.ViewModels
                 this._currentViewModel = null;
                 this._currentView = null;
 
-                LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Go to Menu Reduced OK.");
+                LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Go to Menu Reduced OK.");
             }
             catch (Exception ex)
             {
@@ -1303,7 +1303,7 @@ namespace Home.ViewModels
                     // Lancement du module webcam (view)
                     this.CurrentView = new WebcamView();
 
-                    LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Go to Webcam module OK.");
+                    LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Go to Webcam module OK.");
                 }
                 else
                 {
@@ -1539,18 +1539,18 @@ namespace Home.ViewModels
                     case ActivationKeyValidationResult.VALIDATED:
                     case ActivationKeyValidationResult.VALIDATED_WITH_LOCAL_PROCESS:
                         {
-                            LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated.");
                         }
                         break;
                     case ActivationKeyValidationResult.VALIDATED_FOR_OTHER_USER:
                         {
-                            LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Activation Key validated, but already used by an other user.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Activation Key validated, but already used by an other user.");
                         }
                         break;
                     case ActivationKeyValidationResult.NOT_VALIDATED:
                     default:
                         {
-                            LoggerService.Log(LogModule.KERNEL, LogType.FAIL, "Activation Key not validated.");
+                            LoggerService.Log(LogModule.KERNEL, LogType.ERROR, "Activation Key not validated.");
                         }
                         break;
                 }
@@ -1582,7 +1582,7 @@ namespace Home.ViewModels
         {
             try
             {
-                LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Config spy mode asked.");
+                LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Config spy mode asked.");
 
                 // Affichage du voile gris
                 this.IsGrayVeilVisible = true;
@@ -1621,11 +1621,11 @@ namespace Home.ViewModels
                         this._spyModeChanged(this, args);
                     }
 
-                    LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Config spy mode OK.");
+                    LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Config spy mode OK.");
                 }
                 else
                 {
-                    LoggerService.Log(LogModule.KERNEL, LogType.INFO, "Config spy mode canceled.");
+                    LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Config spy mode canceled.");
                 }
             }
             catch (Exception ex)
@@ -1940,7 +1940,7 @@ namespace Home.ViewModels
         {
             string caption = string.Empty;
             MessageBoxImage image = MessageBoxImage.Asterisk;
-            if (blackListInfo.Key == BlackListType.BLOCKED)
+            if (blackListInfo.Key == BlackListType.BLOCKING)
             {
                 caption = "Blocage";
                 image = MessageBoxImage.Hand;

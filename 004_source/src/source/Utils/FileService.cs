@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Home.Common.Exceptions;
 using Home.Properties;
 
 namespace Home.Utils

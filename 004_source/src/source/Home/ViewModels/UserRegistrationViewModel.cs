@@ -548,7 +548,7 @@ namespace Home.ViewModels
                 if (e.Result != null && e.Result is Exception)
                 {
                     var exception = (Exception)e.Result;
-                    LoggerService.Log(LogModule.MainModule, LogType.Error, exception.Message, exception);
+                    LoggerService.Log(LogModule.KERNEL, LogType.ERROR, exception.Message, exception);
                 }
                 else
                 {
@@ -670,7 +670,7 @@ namespace Home.ViewModels
                 else if (e.Result != null && e.Result is Exception)
                 {
                     var exception = (Exception)e.Result;
-                    LoggerService.Log(LogModule.MainModule, LogType.Error, exception.Message, exception);
+                    LoggerService.Log(LogModule.KERNEL, LogType.ERROR, exception.Message, exception);
                     isError = true;
                 }
                 else

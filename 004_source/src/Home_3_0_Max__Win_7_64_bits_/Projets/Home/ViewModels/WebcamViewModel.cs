@@ -16,6 +16,7 @@ using BusinessEntities.WebcamEntities;
 using BusinessLogicLayer.Common;
 using BusinessLogicLayer.Utils;
 using BusinessLogicLayer.WebcamBLL;
+using ConstantLayer.Constants;
 using Home.Common;
 using Home.DialogBox;
 using Home.Properties;
@@ -675,7 +676,7 @@ namespace Home.ViewModels
                         {
                             LanConnectionStateDetails = ResourceDictionaryHelper.GetResourceString("wbcvConnectionStateLanBlockedDemo");
                         }
-                        else if (e.ConnectionState == ConnectionState.DirNoExists)
+                        else if (e.ConnectionState == ConnectionState.DirectoryNotExists)
                         {
                             LanConnectionStateDetails = ResourceDictionaryHelper.GetResourceString("wbcvConnectionStateLanDirNoExists") + " " + e.NumberFailedAttempts.ToString() + " " + ResourceDictionaryHelper.GetResourceString("wbcvConnectionStateAttemptFailedNumber");
                         }
@@ -890,11 +891,11 @@ namespace Home.ViewModels
                 {
                     switch (profile.Parameters.Resolution.Type)
                     {
-                        case ResolutionType.FORMAT4_3:
+                        case ResolutionType.r4_3:
                             param.ResolutionType = UcCameraProfileInitializingParam.UcResolutionType.r4_3;
                             break;
 
-                        case ResolutionType.FORMAT16_9:
+                        case ResolutionType.r16_9:
                             param.ResolutionType = UcCameraProfileInitializingParam.UcResolutionType.r16_9;
                             break;
 

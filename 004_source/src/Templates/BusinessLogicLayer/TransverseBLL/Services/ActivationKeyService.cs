@@ -20,7 +20,7 @@ namespace Home.Utils
             try
             {
 
-                LoggerService.Log(LogModule.USER, LogType.INFO, "Activation Key validation started.");
+                LoggerService.Log(LogModule.USER, LogType.INFORMATION, "Activation Key validation started.");
                 activationKeyCheckingResult = WebRequestService.ValidateActivationKey(Settings.Default.ApplicationActivationCheckingUri,user, activationKey);
                 user.Ak = string.Empty;
                 user.Akh = string.Empty;
@@ -39,7 +39,7 @@ namespace Home.Utils
                     }
                 }
                 saveUser(user, isBetaTestMode);
-                LoggerService.Log(LogModule.USER, LogType.INFO, "Activation Key validation finished.");
+                LoggerService.Log(LogModule.USER, LogType.INFORMATION, "Activation Key validation finished.");
                 return activationKeyCheckingResult;
 
             }
@@ -48,7 +48,7 @@ namespace Home.Utils
                 try
                 {
                     LoggerService.Log(LogModule.USER, LogType.ERROR, string.Format("Activation Key validation by webservice failed. (Exception : {0})." , ex.Message));
-                    LoggerService.Log(LogModule.USER, LogType.INFO, "Activation Key validation with local process started.");
+                    LoggerService.Log(LogModule.USER, LogType.INFORMATION, "Activation Key validation with local process started.");
                     if (!string.IsNullOrEmpty(user.Akh))
                     {
                         string activationKeyHash = string.Empty;
@@ -80,7 +80,7 @@ namespace Home.Utils
                 }
                 finally
                 {
-                    LoggerService.Log(LogModule.USER, LogType.INFO, "Activation Key validation with local process finished.");
+                    LoggerService.Log(LogModule.USER, LogType.INFORMATION, "Activation Key validation with local process finished.");
                 }
 
             }

@@ -65,7 +65,7 @@ namespace Home.Utils
                     KeyValuePair<string, string> keyValuePair = WebRequestService.GetNextSmtpDefaultUsernameAndEmailAddressFromByWebRequest(appConfigSettings);
                     _smtpDefaultUsername = keyValuePair.Key;
                     _smtpDefaultEmailAddressFrom = keyValuePair.Value;
-                    LoggerService.Log(LogModule.Utils, LogType.Info, string.Format("Nom d'utilisateur et adresse email de compte SMTP par défaut définit : {0} - {1}", _smtpDefaultUsername, _smtpDefaultEmailAddressFrom));
+                    LoggerService.Log(LogModule.Utils, LogType.INFORMATION, string.Format("Nom d'utilisateur et adresse email de compte SMTP par défaut définit : {0} - {1}", _smtpDefaultUsername, _smtpDefaultEmailAddressFrom));
                 }                
             }
             catch (System.Exception ex)

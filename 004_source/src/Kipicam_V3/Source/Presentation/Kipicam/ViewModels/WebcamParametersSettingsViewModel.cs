@@ -4,6 +4,7 @@ using BusinessEntities.WebcamEntities;
 using BusinessLogicLayer.Common;
 using BusinessLogicLayer.Utils;
 using BusinessLogicLayer.WebcamBLL;
+using ConstantLayer.Constants;
 using Home.Common;
 using Home.Properties;
 using Home.Utils;
@@ -271,14 +272,14 @@ namespace Home.ViewModels
                     // On ne met pas à jour l'objet _transfertParameters comme décris en dessous et on notifie quand même les controls de message d'avertissement
                     if (value)
                     {
-                        _transfertParameters.ImageFileNamingRule = NamingRule.DateTime;
+                        _transfertParameters.ImageFileNamingRule = NamingRule.Datetime;
                     }
                     OnPropertyChanged("TransfertParameters");
                     OnPropertyChanged("ImageFileNamingRuleNumber");
                     OnPropertyChanged("ImageFileNamingRuleDateTime");
                 }
             }
-            get { return _transfertParameters.ImageFileNamingRule == NamingRule.DateTime; }
+            get { return _transfertParameters.ImageFileNamingRule == NamingRule.Datetime; }
         }
 
         #endregion
@@ -617,7 +618,7 @@ namespace Home.ViewModels
                         break;
                 }
                 // Mise à jour du log du passage dans cette méthode
-                LoggerService.Log(LogModule.Utils, LogType.Info, String.Format("Ftp connection test done : Result = {0} - Servername = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.FtpServerName, _transfertParameters.FtpUsername, _transfertParameters.FtpDirectory));
+                LoggerService.Log(LogModule.Utils, LogType.INFORMATION, String.Format("Ftp connection test done : Result = {0} - Servername = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.FtpServerName, _transfertParameters.FtpUsername, _transfertParameters.FtpDirectory));
                 // Mise à jour de l'interface utilisateur selon le résultat du test de connexion FTP
                 OnPropertyChanged("TransfertParameters");
             }
@@ -725,7 +726,7 @@ namespace Home.ViewModels
                         break;
                 }
                 // Mise à jour du log du passage dans cette méthode
-                LoggerService.Log(LogModule.Utils, LogType.Info, String.Format("Lan connection test done : Result = {0} - Computer = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.LanComputer, _transfertParameters.LanUsername, _transfertParameters.LanDirectory));
+                LoggerService.Log(LogModule.Utils, LogType.INFORMATION, String.Format("Lan connection test done : Result = {0} - Computer = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.LanComputer, _transfertParameters.LanUsername, _transfertParameters.LanDirectory));
                 // Mise à jour de l'interface utilisateur selon le résultat du test de connexion LAN
                 OnPropertyChanged("TransfertParameters");
             }
@@ -849,7 +850,7 @@ namespace Home.ViewModels
                         break;
                 }
                 // Mise à jour du log du passage dans cette méthode
-                LoggerService.Log(LogModule.Utils, LogType.Info, String.Format("Lan connection choose directory done : Result = {0} - Computer = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.LanComputer, _transfertParameters.LanUsername, _transfertParameters.LanDirectory));
+                LoggerService.Log(LogModule.Utils, LogType.INFORMATION, String.Format("Lan connection choose directory done : Result = {0} - Computer = {1} - Username = {2} - Directory = {3}", connectionTestResult, _transfertParameters.LanComputer, _transfertParameters.LanUsername, _transfertParameters.LanDirectory));
                 // Mise à jour de l'interface utilisateur selon le résultat du test de connexion LAN
                 OnPropertyChanged("TransfertParameters");
             }

@@ -1,0 +1,11 @@
+using System;
+
+namespace Home.Common
+{
+    /// <summary>
+    /// Arguments des événements des view models
+    /// </summary>
+    public class MyEventArgs : EventArgs
+    {
+    }
+}
