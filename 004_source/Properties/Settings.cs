@@ -181,5 +181,39 @@ namespace Home.Properties
         {
             get { return (string)this["FacebookUri"]; }
         }
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("FINAL")]
+        public string ApplicationVersionType
+        {
+            get { return (string)this["ApplicationVersionType"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://www.kipicam.example/report-bug")]
+        public string ReportBugUri
+        {
+            get { return (string)this["ReportBugUri"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://www.kipicam.example/survey")]
+        public string AppSurveyUri
+        {
+            get { return (string)this["AppSurveyUri"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("https://services.kipicam.example/blacklist")]
+        public string UsersBlackListWebServiceUri
+        {
+            get { return (string)this["UsersBlackListWebServiceUri"]; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("version.txt")]
+        public string ApplicationUpdateVersionFileName
+        {
+            get { return (string)this["ApplicationUpdateVersionFileName"]; }
+        }
     }
 }

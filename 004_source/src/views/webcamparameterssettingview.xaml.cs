@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using System.Diagnostics;
 using System.Windows.Media.Imaging;
+using BusinessLogicLayer.Utils;
+using Home.ViewModels;
 
 namespace Home.Views
 {
@@ -52,6 +54,25 @@ namespace Home.Views
 		private void btnCancel_Click(object sender, RoutedEventArgs e)
 		{
 			Close();
+		}
+
+		// Les mots de passe saisis sont enregistrés chiffrés
+		private void txtPassword_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			WebcamParametersSettingViewModel vm = (WebcamParametersSettingViewModel)DataContext;
+			string passwordEncrypted = CryptographyServiceUtils.Encrypt(((PasswordBox)sender).Password);
+			if (sender == txtFtpPassword)
+			{
+				vm.TransfertParameters.FtpPasswordEncrypted = passwordEncrypted;
+			}
+			else if (sender == txtSmtpPassword)
+			{
+				vm.TransfertParameters.SmtpPasswordEncrypted = passwordEncrypted;
+			}
+			else
+			{
+				vm.TransfertParameters.LanPasswordEncrypted = passwordEncrypted;
+			}
 		}
 
 		private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)

@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Net;
+using System.IO;
 using System.Text;
+using System.Xml.Serialization;
 using BusinessEntities.TransverseEntities;
 using Home.Properties;
 
 namespace Home.Utils
 {
     /// <summary>
-    /// Appels HTTP aux services de l'éditeur (inscription, activation, compte SMTP par défaut) : les réponses sont du texte
+    /// Appels HTTP aux services de l'éditeur (inscription, activation, compte SMTP par défaut, liste noire) : les réponses sont du texte
     /// </summary>
     public static class WebRequestService
     {
@@ -62,6 +64,18 @@ namespace Home.Utils
             {
                 string[] account = client.DownloadString(appConfigSettings.SmtpDefaultAccountWebServiceUri).Split('\n');
                 return new KeyValuePair<string, string>(account[0].Trim(), account[1].Trim());
+            }
+        }
+
+        /// <summary>
+        /// Retourne la liste noire publiée par le service de l'éditeur
+        /// </summary>
+        public static List<UserBlackListed> GetUsersBlackListed(string uri)
+        {
+            using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
+            using (StringReader blackList = new StringReader(client.DownloadString(uri)))
+            {
+                return (List<UserBlackListed>)new XmlSerializer(typeof(List<UserBlackListed>)).Deserialize(blackList);
             }
         }
 

@@ -1204,6 +1204,7 @@ namespace Home.ViewModels
 
                 this._currentViewModel = null;
                 this._currentView = null;
+                this.OnPropertyChanged("CurrentView");
 
                 LoggerService.Log(LogModule.KERNEL, LogType.INFORMATION, "Go to Menu Reduced OK.");
             }
