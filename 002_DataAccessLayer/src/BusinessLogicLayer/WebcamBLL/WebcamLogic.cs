@@ -343,10 +343,11 @@ namespace BusinessLogicLayer.WebcamBLL
         public void AlertMotionDetected(int cameraProfileId, Bitmap capturedImage, DateTime captureDatetime)
         {
             CameraProfileEntity profile = (this._serviceProfiles ?? this.GetCameraProfiles()).First(p => p.Id == cameraProfileId);
-            long rollingId = this.getNextRollingId(profile);
-            string filePath = this.getImageFilePath(profile, rollingId, captureDatetime);
+            CameraTransfertParameters parameters = this.GetTransfertParameters();
+            long rollingId = this.getNextRollingId(profile, parameters);
+            string filePath = this.getImageFilePath(profile, parameters, rollingId, captureDatetime);
             capturedImage.Save(filePath, ImageFormat.Jpeg);
-            this.storeAndTransfertImage(profile, rollingId, captureDatetime, capturedImage.Height, capturedImage.Width, filePath, true);
+            this.storeAndTransfertImage(profile, parameters, rollingId, captureDatetime, capturedImage.Height, capturedImage.Width, filePath, true);
         }
 
         // Boucle du service : capture de chaque profil périodique à son échéance
@@ -394,8 +395,9 @@ namespace BusinessLogicLayer.WebcamBLL
                 height = int.Parse(size[1]);
             }
 
-            long rollingId = this.getNextRollingId(profile);
-            string filePath = this.getImageFilePath(profile, rollingId, captureDatetime);
+            CameraTransfertParameters parameters = this.GetTransfertParameters();
+            long rollingId = this.getNextRollingId(profile, parameters);
+            string filePath = this.getImageFilePath(profile, parameters, rollingId, captureDatetime);
             CaptureImageAskedEventArgs captureImageAsked = new CaptureImageAskedEventArgs(profile.Id, filePath, height, width, profile.Name, captureDatetime);
             EventHandler<CaptureImageAskedEventArgs> handler = this.OnCaptureImageAsked;
             if (handler != null)
@@ -405,7 +407,7 @@ namespace BusinessLogicLayer.WebcamBLL
 
             if (captureImageAsked.IsCaptureDone)
             {
-                this.storeAndTransfertImage(profile, rollingId, captureDatetime, height, width, filePath, false);
+                this.storeAndTransfertImage(profile, parameters, rollingId, captureDatetime, height, width, filePath, false);
             }
             else
             {
@@ -413,11 +415,10 @@ namespace BusinessLogicLayer.WebcamBLL
             }
         }
 
-        private void storeAndTransfertImage(CameraProfileEntity profile, long rollingId, DateTime captureDatetime, int height, int width, string filePath, bool isMotionAlert)
+        private void storeAndTransfertImage(CameraProfileEntity profile, CameraTransfertParameters parameters, long rollingId, DateTime captureDatetime, int height, int width, string filePath, bool isMotionAlert)
         {
             lock (this._transfertLock)
             {
-                CameraTransfertParameters parameters = this.GetTransfertParameters();
                 if (parameters.ImageStorageMode == StorageMode.Limited)
                 {
                     foreach (FileInfo oldImage in new DirectoryInfo(this._tempImagesDirectoryPath).GetFiles(this.getImageFilePrefix(profile, parameters) + "*" + ImageFileExtension)
@@ -619,17 +620,15 @@ namespace BusinessLogicLayer.WebcamBLL
         }
 
         // Nom de l'image : [profil_]numéro ou [profil_]date et heure de capture
-        private string getImageFilePath(CameraProfileEntity profile, long rollingId, DateTime captureDatetime)
+        private string getImageFilePath(CameraProfileEntity profile, CameraTransfertParameters parameters, long rollingId, DateTime captureDatetime)
         {
-            CameraTransfertParameters parameters = this.GetTransfertParameters();
             string imageName = parameters.ImageFileNamingRule == NamingRule.Datetime ? captureDatetime.ToString("yyyyMMdd_HHmmss") : rollingId.ToString();
             return Path.Combine(this._tempImagesDirectoryPath, this.getImageFilePrefix(profile, parameters) + imageName + ImageFileExtension);
         }
 
         // Numéro suivant du profil : après celui du dernier log, sinon après le nombre d'images présentes ; cycle jusqu'à MaxRollingNumber en stockage limité
-        private long getNextRollingId(CameraProfileEntity profile)
+        private long getNextRollingId(CameraProfileEntity profile, CameraTransfertParameters parameters)
         {
-            CameraTransfertParameters parameters = this.GetTransfertParameters();
             CameraLogEntity lastLog = this._webcamAccess.DeserializeCameraLogEntities(this.getDataFilePath(CameraLogsFileName))
                                                          .Where(l => l.CameraProfileId == profile.Id).OrderBy(l => l.LogId).LastOrDefault();
             long rollingId = lastLog != null
