@@ -27,8 +27,8 @@ namespace Kipicam.Tests
             this.MailFolder = Path.Combine(root, "mail");
             this.LanShareName = Path.GetFileName(root);
             this.LanFolder = Directory.CreateDirectory(Path.Combine(root, "lan")).FullName;
-            this.FtpPort = getFreePort();
-            this.SmtpPort = getFreePort();
+            this.FtpPort = GetFreePort();
+            this.SmtpPort = GetFreePort();
             this._ftpServer = start(string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d {1} -u {2} -P {3}", this.FtpPort, this.FtpFolder, FtpUsername, FtpPassword), this.FtpPort);
             this._smtpServer = start(string.Format("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox {1}", this.SmtpPort, this.MailFolder), this.SmtpPort);
         }
@@ -50,17 +50,21 @@ namespace Kipicam.Tests
 
         public void Dispose()
         {
-            foreach (Process server in new[] { this._ftpServer, this._smtpServer })
+            Stop(this._ftpServer);
+            Stop(this._smtpServer);
+        }
+
+        /// <summary>Stops a server started under timeout (timeout hands the signal on to the server)</summary>
+        public static void Stop(Process server)
+        {
+            if (!server.HasExited)
             {
-                if (!server.HasExited)
-                {
-                    // timeout hands the signal on to the server
-                    Process.Start("kill", server.Id.ToString()).WaitForExit();
-                }
+                Process.Start("kill", server.Id.ToString()).WaitForExit();
             }
         }
 
-        private static int getFreePort()
+        /// <summary>A port of 127.0.0.1 that nothing listens on</summary>
+        public static int GetFreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Xml.Serialization;
 using BusinessEntities.TransverseEntities;
@@ -35,10 +33,7 @@ namespace Kipicam.Tests
                 });
             }
 
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            this.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            this.Port = TransfertServers.GetFreePort();
 
             string serverPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "server.py");
             this._server = new Process
@@ -85,11 +80,7 @@ namespace Kipicam.Tests
 
         public void Dispose()
         {
-            if (!this._server.HasExited)
-            {
-                // timeout hands the signal on to the server
-                Process.Start("kill", this._server.Id.ToString()).WaitForExit();
-            }
+            TransfertServers.Stop(this._server);
         }
     }
 }

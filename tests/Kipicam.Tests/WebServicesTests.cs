@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using BusinessEntities.TransverseEntities;
 using BusinessEntities.WebcamEntities;
 using BusinessLogicLayer.TransverseBLL;
@@ -48,11 +46,7 @@ namespace Kipicam.Tests
         public void ActivationKeyIsNotValidatedWhenTheServiceIsUnreachableAndNoHashIsStored()
         {
             string serviceUri = Settings.Default.ApplicationActivationCheckingUri;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Settings.Default["ApplicationActivationCheckingUri"] = string.Format("http://127.0.0.1:{0}/activation/check", closedPort);
+            Settings.Default["ApplicationActivationCheckingUri"] = string.Format("http://127.0.0.1:{0}/activation/check", TransfertServers.GetFreePort());
             try
             {
                 AppUserInfosEntity user = new AppUserInfosEntity();
