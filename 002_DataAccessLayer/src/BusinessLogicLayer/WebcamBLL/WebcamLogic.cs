@@ -450,6 +450,7 @@ namespace BusinessLogicLayer.WebcamBLL
             };
 
             bool isDemoLimitReached = this.IsFullVersionNotActivated && (this._serviceProfiles ?? this.GetCameraProfiles()).Count > DemoMaxCameraProfilesNumber;
+            List<FileSentEventArgs> filesSent = new List<FileSentEventArgs>();
             foreach (ConnectionType connectionType in transfertsAsked.Where(t => t.Value).Select(t => t.Key))
             {
                 bool isSent = false;
@@ -461,8 +462,9 @@ namespace BusinessLogicLayer.WebcamBLL
                 {
                     isSent = this.tryTransfert(connectionType, () => this.sendImage(connectionType, parameters, e, filePath, isMotionAlert));
                 }
-                this.updateCaptureLog(new FileSentEventArgs(e.CameraProfileIdConcerned, e.CameraCaptureDatetime, e.CameraNextRollingId, e.LastLogId, isSent, connectionType));
+                filesSent.Add(new FileSentEventArgs(e.CameraProfileIdConcerned, e.CameraCaptureDatetime, e.CameraNextRollingId, e.LastLogId, isSent, connectionType));
             }
+            this.updateCaptureLog(e.LastLogId, filesSent);
 
             if (isDemoLimitReached && !this._isDemoLimitReachedRaised)
             {
@@ -647,22 +649,26 @@ namespace BusinessLogicLayer.WebcamBLL
             return logId;
         }
 
-        private void updateCaptureLog(FileSentEventArgs e)
+        // Marque dans le log de l'image les transferts faits, en une seule écriture du fichier
+        private void updateCaptureLog(int logId, List<FileSentEventArgs> filesSent)
         {
             string logFilePath = this.getDataFilePath(CameraLogsFileName);
             List<CameraLogEntity> logs = this._webcamAccess.DeserializeCameraLogEntities(logFilePath);
-            CameraLogEntity log = logs.First(l => l.LogId == e.LastLogId);
-            switch (e.ConnectionType)
+            CameraLogEntity log = logs.First(l => l.LogId == logId);
+            foreach (FileSentEventArgs e in filesSent)
             {
-                case ConnectionType.FTP:
-                    log.IsFtpSent = e.IsFileSent;
-                    break;
-                case ConnectionType.SMTP:
-                    log.IsEmailSent = e.IsFileSent;
-                    break;
-                default:
-                    log.IsLocalSent = e.IsFileSent;
-                    break;
+                switch (e.ConnectionType)
+                {
+                    case ConnectionType.FTP:
+                        log.IsFtpSent = e.IsFileSent;
+                        break;
+                    case ConnectionType.SMTP:
+                        log.IsEmailSent = e.IsFileSent;
+                        break;
+                    default:
+                        log.IsLocalSent = e.IsFileSent;
+                        break;
+                }
             }
             this._webcamAccess.SerializeCameraLogEntities(logs, logFilePath);
         }
