@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
+using BusinessLogicLayer.Utils;
 
 namespace Home.Utils.HotKey
 {
@@ -26,7 +27,7 @@ namespace Home.Utils.HotKey
         #region Constructor
 
         /// <summary>
-        /// Enregistre le raccourci pour la fenêtre (déjà chargée)
+        /// Enregistre le raccourci pour la fenêtre (déjà chargée) ; s'il est déjà pris, il est journalisé et reste inactif
         /// </summary>
         public HotKey(ModifierKeys modifierKeys, Keys key, Window window)
         {
@@ -35,7 +36,7 @@ namespace Home.Utils.HotKey
             this._source.AddHook(this.hook);
             if (!HotKeyWinApi.RegisterHotKey(this._source.Handle, this._id, modifierKeys, key))
             {
-                throw new Win32Exception(Marshal.GetLastWin32Error());
+                LoggerService.Log(LogModule.KERNEL, LogType.WARNING, string.Format("Hot key {0}+{1} not registered : {2}", modifierKeys, key, new Win32Exception(Marshal.GetLastWin32Error()).Message));
             }
         }
 
