@@ -20,6 +20,14 @@ namespace Home.Utils
             {
                 stream = new FileStream(filePath, FileMode.Open);
             }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
+            catch (DirectoryNotFoundException)
+            {
+                return false;
+            }
             catch (IOException)
             {
                 return true;

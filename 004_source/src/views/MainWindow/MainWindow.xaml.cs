@@ -70,7 +70,8 @@ namespace Home.Views
             Loaded += (s, e) =>
                 // 熱鍵招喚出 Home
                 {
-                    _hotkey = new HotKey(ModifierKeys.Control | ModifierKeys.Shift, Keys.K, this);
+                    KeyGesture hotKeyGesture = (KeyGesture)new KeyGestureConverter().ConvertFromInvariantString(HotKeyToDisplay);
+                    _hotkey = new HotKey(hotKeyGesture.Modifiers, (Keys)KeyInterop.VirtualKeyFromKey(hotKeyGesture.Key), this);
                     _hotkey.HotKeyPressed += new System.Action<HotKey>(hotkey_HotKeyPressed);
                 };
 

@@ -301,6 +301,7 @@ namespace Home.Views.UserControlViews
                             {
                                 this.txtAlert.Visibility = Visibility.Visible;
                                 this.previousAltertCounter = 20;
+                                this._lastMotionDetectionAlertSent = DateTime.Now;
                                 new Thread(requestCaptureWaitAndSendEvent) { Name = "RequestCaptureSendEventThread_CSE" }.Start();
                             }
                             else

@@ -778,6 +778,7 @@ namespace Home.ViewModels
                         Bitmap myCapturedBitmap = new Bitmap(captureHomeFilePath);
                         drawInformationsOnImage(myCapturedBitmap, e.CameraProfilename, e.CaptureDatetime, false);
                         isCaptureDone = saveJpeg(e.CaptureFilePath, myCapturedBitmap, 90);
+                        myCapturedBitmap.Dispose();
 
                         // Parfois les fichiers temporaires *.home ne sont pas supprimés. On les supprime donc immédiatement pour éviter que cela s'accumule.
                         string directoryPath = Directory.GetParent(captureHomeFilePath).FullName;
@@ -1046,7 +1047,12 @@ namespace Home.ViewModels
                     Rectangle r2 = new Rectangle(0, myBitmap.Height - y2, x2, y2);
                     graphicsObj.FillRectangle(b2, r2);
                     graphicsObj.DrawString(warningMsg, myFont2, Brushes.Red, new PointF(3, myBitmap.Height - y2 + 3));
+                    myFont2.Dispose();
+                    b2.Dispose();
                 }
+                myFont.Dispose();
+                b.Dispose();
+                graphicsObj.Dispose();
                 return true;
             }
             catch (Exception ex)

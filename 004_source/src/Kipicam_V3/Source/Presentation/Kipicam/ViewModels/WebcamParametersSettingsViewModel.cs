@@ -827,6 +827,7 @@ namespace Home.ViewModels
                             fbd.SelectedPath = path + (!string.IsNullOrEmpty(_transfertParameters.LanDirectory) && connectionTestResult.Equals(ConnectionState.Connected) ? _transfertParameters.LanDirectory : string.Empty);
                             fbd.ShowDialog();
                             var selectedPath = fbd.SelectedPath;
+                            fbd.Dispose();
                             if (!string.IsNullOrEmpty(selectedPath) && selectedPath.Contains(path))
                             {
                                 _transfertParameters.LanDirectory = selectedPath.Remove(0, path.Length);
@@ -837,7 +838,7 @@ namespace Home.ViewModels
                             }
                             testLanConnection();
                         }
-                        LanConnectionTestResult = ResourceDictionaryHelper.GetResourceString("wpsvmMsgLanConnectionOk");
+                        LanConnectionTestResult = string.Empty;
                         LanConnectionTestResultStateForColor = connectionTestResult;
                         break;
                     case ConnectionState.Disconnected:
@@ -860,7 +861,7 @@ namespace Home.ViewModels
             }
             finally
             {
-                WaitingLanConnectionTestVisible = false;
+                WaitingLanConnectionTestVisible = _waitingAsyncWorkerLAN.IsBusy;
             }
         }
         #endregion
