@@ -34,6 +34,7 @@ namespace Kipicam.Tests
         public WebcamLogicTests(TransfertServers servers)
         {
             this._servers = servers;
+            Directory.CreateDirectory(Path.Combine(servers.FtpFolder, "images"));
             CameraTransfertParameters defaultSmtpAccount = new CameraTransfertParameters
             {
                 SmtpServerName = "127.0.0.1", SmtpPort = servers.SmtpPort, SmtpUsername = "default", SmtpEmailAddressFrom = "default@kipicam.example.org"
@@ -53,7 +54,6 @@ namespace Kipicam.Tests
         [Fact]
         public void PeriodicCaptureIsSentByFtpEmailAndLanAndLogged()
         {
-            Directory.CreateDirectory(Path.Combine(this._servers.FtpFolder, "images"));
             this._webcamLogic.SaveTransfertParameters(this.transfertParameters());
             this._webcamLogic.SaveCameraProfiles(new List<CameraProfileEntity> { periodicProfile(1, "Salon", 3600, true, true, true) });
 
