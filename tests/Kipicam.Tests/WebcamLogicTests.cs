@@ -77,6 +77,7 @@ namespace Kipicam.Tests
             CameraTransfertParameters parameters = this.transfertParameters();
             Assert.Equal(ConnectionState.Connected, this._webcamLogic.TestFtpConnectionParameters(parameters));
             parameters.FtpPasswordEncrypted = CryptographyServiceUtils.Encrypt("wrong");
+            Assert.NotEqual(parameters.FtpPasswordEncrypted, CryptographyServiceUtils.Encrypt("wrong"));
             Assert.Equal(ConnectionState.Disconnected, this._webcamLogic.TestFtpConnectionParameters(parameters));
 
             this._webcamLogic.SaveTransfertParameters(parameters);

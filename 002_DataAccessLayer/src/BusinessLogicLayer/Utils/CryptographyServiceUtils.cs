@@ -5,7 +5,9 @@ using System.Text;
 namespace BusinessLogicLayer.Utils
 {
     /// <summary>
-    /// Chiffrement réversible des mots de passe enregistrés (champs *PasswordEncrypted des paramètres de transfert)
+    /// Chiffrement réversible des mots de passe enregistrés (champs *PasswordEncrypted des paramètres de transfert), propre à
+    /// l'utilisateur Windows (DPAPI) ; la clé commune ne sert plus qu'à relire le mot de passe du compte SMTP par défaut des
+    /// paramètres de l'application et ceux enregistrés avant
     /// </summary>
     public static class CryptographyServiceUtils
     {
@@ -21,12 +23,7 @@ namespace BusinessLogicLayer.Utils
             {
                 return plainText;
             }
-            using (Aes aes = createAes())
-            using (ICryptoTransform encryptor = aes.CreateEncryptor())
-            {
-                byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
-                return Convert.ToBase64String(encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length));
-            }
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(plainText), _salt, DataProtectionScope.CurrentUser));
         }
 
         /// <summary>
@@ -38,10 +35,18 @@ namespace BusinessLogicLayer.Utils
             {
                 return encryptedText;
             }
+            byte[] encryptedBytes = Convert.FromBase64String(encryptedText);
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(encryptedBytes, _salt, DataProtectionScope.CurrentUser));
+            }
+            catch (CryptographicException)
+            {
+                // Chiffré par la clé commune : mot de passe du compte SMTP par défaut, ou enregistré avant
+            }
             using (Aes aes = createAes())
             using (ICryptoTransform decryptor = aes.CreateDecryptor())
             {
-                byte[] encryptedBytes = Convert.FromBase64String(encryptedText);
                 return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length));
             }
         }
