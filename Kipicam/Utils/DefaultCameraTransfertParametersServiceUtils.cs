@@ -62,9 +62,9 @@ namespace Home.Utils
             {                
                 if (string.IsNullOrEmpty(_smtpDefaultUsername) || string.IsNullOrEmpty(_smtpDefaultEmailAddressFrom))
                 {
-                    KeyValuePair<string, string> keyValuePair = WebRequestService.GetNextSmtpDefaultUsernameAndEmailAddressFromByWebRequest(appConfigSettings);
-                    _smtpDefaultUsername = keyValuePair.Key;
-                    _smtpDefaultEmailAddressFrom = keyValuePair.Value;
+                    KeyValuePair<string, string> smtpDefaultAccount = WebRequestService.GetNextSmtpDefaultUsernameAndEmailAddressFromByWebRequest(appConfigSettings);
+                    _smtpDefaultUsername = smtpDefaultAccount.Key;
+                    _smtpDefaultEmailAddressFrom = smtpDefaultAccount.Value;
                     LoggerService.Log(LogModule.Utils, LogType.INFORMATION, string.Format("Nom d'utilisateur et adresse email de compte SMTP par défaut définit : {0} - {1}", _smtpDefaultUsername, _smtpDefaultEmailAddressFrom));
                 }                
             }

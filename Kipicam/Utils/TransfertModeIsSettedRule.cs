@@ -14,10 +14,10 @@ namespace Home.Utils
 
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            bool ValueChecked = (bool)value;
+            bool isChecked = (bool)value;
 
             // On applique la règle que si la valeur est true.
-            if (ValueChecked)
+            if (isChecked)
             {
                 // Chargement du contexte si besoin
                 if (_webcamLogic == null)

@@ -544,7 +544,7 @@ namespace Home.ViewModels
                     this._waitingAsyncWorker.Dispose();
                 }
 
-                bool errorOccured = false;
+                bool codeSent = false;
                 if (e.Result != null && e.Result is Exception)
                 {
                     var exception = (Exception)e.Result;
@@ -552,11 +552,11 @@ namespace Home.ViewModels
                 }
                 else
                 {
-                    errorOccured = (e.Result as bool?) ?? false;
+                    codeSent = (e.Result as bool?) ?? false;
                 }
 
                 // Affichage de l'erreur suivant le retour.
-                if (errorOccured)
+                if (codeSent)
                 {
                     this.CanValidCode = true;
                     this.SendCodeMessage = ResourceDictionaryHelper.GetResourceString("usrvmMsgCodeSent");
