@@ -392,21 +392,21 @@ namespace Home.ViewModels
                 LoggerService.Log(LogModule.WEBCAM, LogType.INFORMATION, "Add webcam profile asked.");
                 GrayVeilVisible();
                 bool areTransfertParametersSetted = true;
-                StringBuilder logMessage = new StringBuilder(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured1"));
+                StringBuilder message = new StringBuilder(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured1"));
                 if (!_webcamLogic.IsFtpTransfertParametersSetted)
                 {
                     areTransfertParametersSetted = false;
-                    logMessage.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured2"));
+                    message.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured2"));
                 }
                 if (!_webcamLogic.IsSmtpTransfertParametersSetted)
                 {
                     areTransfertParametersSetted = false;
-                    logMessage.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured3"));
+                    message.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured3"));
                 }
 
                 if (!areTransfertParametersSetted)
                 {
-                    MyMessageBox myMessageBox = new MyMessageBox(logMessage.ToString(), ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfiguredTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MyMessageBox myMessageBox = new MyMessageBox(message.ToString(), ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfiguredTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     myMessageBox.ShowDialog();
                 }
 
@@ -530,26 +530,26 @@ namespace Home.ViewModels
                 if (cameraProfile != null)
                 {
                     bool areTransfertParametersSetted = true;
-                    StringBuilder logMessage = new StringBuilder(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured1"));
+                    StringBuilder message = new StringBuilder(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured1"));
                     if (!_webcamLogic.IsFtpTransfertParametersSetted)
                     {
                         areTransfertParametersSetted = false;
-                        logMessage.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured2"));
+                        message.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured2"));
                     }
                     if (!_webcamLogic.IsSmtpTransfertParametersSetted)
                     {
                         areTransfertParametersSetted = false;
-                        logMessage.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured3"));
+                        message.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured3"));
                     }
                     if (!_webcamLogic.IsLanTransfertParametersSetted)
                     {
                         areTransfertParametersSetted = false;
-                        logMessage.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured4"));
+                        message.Append(ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfigured4"));
                     }
 
                     if (!areTransfertParametersSetted)
                     {
-                        MyMessageBox myMessageBox = new MyMessageBox(logMessage.ToString(), ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfiguredTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MyMessageBox myMessageBox = new MyMessageBox(message.ToString(), ResourceDictionaryHelper.GetResourceString("wbcvmMsgAppNotConfiguredTitle"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         myMessageBox.ShowDialog();
                     }
 
@@ -1001,7 +1001,7 @@ namespace Home.ViewModels
                 Graphics graphicsObj = Graphics.FromImage(myBitmap);
 
                 //Captured datetime and profile name
-                string log = string.Format("{0} - {1} - {2}", profileNameOnImage, dateTimeOnImage.ToLongDateString(), dateTimeOnImage.ToLongTimeString());
+                string caption = string.Format("{0} - {1} - {2}", profileNameOnImage, dateTimeOnImage.ToLongDateString(), dateTimeOnImage.ToLongTimeString());
 
                 int x = 0;
                 int y = 0;
@@ -1009,19 +1009,19 @@ namespace Home.ViewModels
                 if (myBitmap.Width < 400)
                 {
                     myFont = new Font("Tahoma", 7, FontStyle.Bold);
-                    x = (int)((log.Length * 5.5) + 5) > myBitmap.Width ? myBitmap.Width : (int)((log.Length * 5.5) + 5);
+                    x = (int)((caption.Length * 5.5) + 5) > myBitmap.Width ? myBitmap.Width : (int)((caption.Length * 5.5) + 5);
                     y = 20;
                 }
                 else
                 {
                     myFont = new Font("Tahoma", 10, FontStyle.Bold);
-                    x = (int)((log.Length * 7.5) + 6) > myBitmap.Width ? myBitmap.Width : (int)((log.Length * 7.5) + 6);
+                    x = (int)((caption.Length * 7.5) + 6) > myBitmap.Width ? myBitmap.Width : (int)((caption.Length * 7.5) + 6);
                     y = 24;
                 }
                 SolidBrush b = new SolidBrush(Color.Black);
                 Rectangle r = new Rectangle(0, 0, x, y);
                 graphicsObj.FillRectangle(b, r);
-                graphicsObj.DrawString(log, myFont, Brushes.White, new PointF(3, 3));
+                graphicsObj.DrawString(caption, myFont, Brushes.White, new PointF(3, 3));
 
 
                 if (isAlertMotionDetection)

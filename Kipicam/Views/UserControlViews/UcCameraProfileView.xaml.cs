@@ -36,7 +36,7 @@ namespace Home.Views.UserControlViews
         private Boolean _isCaptureWithMotionDone = false;
         private Exception _innerExceptionCaptureWithMotion = null;
         private Bitmap _bitmapCaptureWithMotion;
-        private int previousAltertCounter;
+        private int _alertDisplayCounter;
 
         public int CameraProfileId { get; set; }
 
@@ -300,14 +300,14 @@ namespace Home.Views.UserControlViews
                             if(this._alertMotionConfirmationCounter >= 2 && this._lastMotionDetectionAlertSent.AddSeconds(20) <= DateTime.Now)
                             {
                                 this.txtAlert.Visibility = Visibility.Visible;
-                                this.previousAltertCounter = 20;
+                                this._alertDisplayCounter = 20;
                                 this._lastMotionDetectionAlertSent = DateTime.Now;
                                 new Thread(requestCaptureWaitAndSendEvent) { Name = "RequestCaptureSendEventThread_CSE" }.Start();
                             }
                             else
                             {
-                                this.previousAltertCounter--;
-                                if (this.previousAltertCounter <= 0)
+                                this._alertDisplayCounter--;
+                                if (this._alertDisplayCounter <= 0)
                                 {
                                     this.txtAlert.Visibility = Visibility.Hidden;
                                 }
@@ -316,12 +316,12 @@ namespace Home.Views.UserControlViews
                         else
                         {
                             this._alertMotionConfirmationCounter = 0;
-                            this.previousAltertCounter--;
-                            if (this.previousAltertCounter < -50)
+                            this._alertDisplayCounter--;
+                            if (this._alertDisplayCounter < -50)
                             {
-                                this.previousAltertCounter = 0;
+                                this._alertDisplayCounter = 0;
                             }
-                            else if (this.previousAltertCounter == 0)
+                            else if (this._alertDisplayCounter == 0)
                             {
                                 this.txtAlert.Visibility = Visibility.Hidden;
                             }                            
