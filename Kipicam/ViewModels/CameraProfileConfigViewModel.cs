@@ -13,7 +13,7 @@ namespace Home.ViewModels
         #region Fields
 
         /// <summary>Identifiant du mode de déclenchement par détection de mouvement</summary>
-        private const int MotionDetectionTriggerModeId = 3;
+        internal const int MotionDetectionTriggerModeId = 3;
 
         private readonly CameraProfileEntity _profile;
         private readonly List<string> _otherProfileNames;

@@ -379,8 +379,7 @@ namespace Home.Views.UserControlViews
             catch (Exception ex)
             {
                 this._runningMotionDetection = false;
-                string s = "Le service de détection de mouvement à rencontré une erreur et a été arrété. Essayez de corriger le problème puis redémarrer l'application (requestCaptureWaitAndSendEvent error). Erreur UI3 :";
-                MessageBox.Show(string.Format("{0} {1}", s, ex.Message), "Erreur", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(string.Format("{0} {1}", "Le service de détection de mouvement à rencontré une erreur et a été arrété. Essayez de corriger le problème puis redémarrer l'application (requestCaptureWaitAndSendEvent error). Erreur UI3 :", ex.Message), "Erreur", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -413,7 +412,7 @@ namespace Home.Views.UserControlViews
 
         private void setMotionLevelUiIndicator()
         {
-            if (this._motionDetector.MotionLevel > 3)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.A_VeryLow)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.A_VeryLow)
                 {
@@ -436,7 +435,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 6)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.B_Low)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.B_Low)
                 {
@@ -459,7 +458,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 9)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.C_MediumLow)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.C_MediumLow)
                 {
@@ -482,7 +481,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 12)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.D_Medium)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.D_Medium)
                 {
@@ -505,7 +504,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 15)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.E_MediumHigh)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.E_MediumHigh)
                 {
@@ -528,7 +527,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 18)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.F_HighLow)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.F_HighLow)
                 {
@@ -551,7 +550,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 21)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.G_Hight)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.G_Hight)
                 {
@@ -574,7 +573,7 @@ namespace Home.Views.UserControlViews
                 }
             }
 
-            if (this._motionDetector.MotionLevel > 24)
+            if (this._motionDetector.MotionLevel > (int)MotionDetectionThresholdValue.H_VeryHigh)
             {
                 if (this._triggerAlertThreshold <= (int)MotionDetectionThresholdValue.H_VeryHigh)
                 {
