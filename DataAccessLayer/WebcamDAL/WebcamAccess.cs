@@ -123,8 +123,7 @@ namespace DataAccessLayer.WebcamDAL
                 }
                 else
                 {
-                    List<CameraLogEntity> fileNotFound = new List<CameraLogEntity>();
-                    return fileNotFound;
+                    return new List<CameraLogEntity>();
                 }
             }
         }

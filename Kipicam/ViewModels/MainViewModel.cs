@@ -281,7 +281,7 @@ namespace Home.ViewModels
                 {
                     return new BitmapImage(new Uri("/Kipicam;component/Resources/Images/Flags/" + culture.Country.Code2 + ".jpg", UriKind.Relative));
                 }
-                return new BitmapImage(new Uri("/Kipicam;component/Resources/Images/Flags/" + "unknow.jpg", UriKind.Relative));
+                return new BitmapImage(new Uri("/Kipicam;component/Resources/Images/Flags/unknow.jpg", UriKind.Relative));
             }
         }
 
