@@ -28,7 +28,7 @@ namespace Home.DialogBox
             this.setText(messageBoxText, caption);
         }
 
-        public MessageBoxResult ShowDialog()
+        public new MessageBoxResult ShowDialog()
         {
             base.ShowDialog();
             return this.returnResult;
