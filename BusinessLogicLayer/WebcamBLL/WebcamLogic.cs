@@ -26,7 +26,7 @@ namespace BusinessLogicLayer.WebcamBLL
         #region Constants
 
         /// <summary>Identifiant du mode de déclenchement par détection de mouvement (les autres sont des captures périodiques)</summary>
-        private const int MotionDetectionTriggerModeId = 3;
+        public const int MotionDetectionTriggerModeId = 3;
         private const int MaxCameraProfilesNumber = 4;
         private const int DemoMaxCameraProfilesNumber = 1;
         private const int MaxFailedAttemptsBeforeTempSuspension = 3;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using BusinessEntities.WebcamEntities;
+using BusinessLogicLayer.WebcamBLL;
 using Home.Common;
 
 namespace Home.ViewModels
@@ -11,9 +12,6 @@ namespace Home.ViewModels
     internal class CameraProfileConfigViewModel : BaseViewModel
     {
         #region Fields
-
-        /// <summary>Identifiant du mode de déclenchement par détection de mouvement</summary>
-        internal const int MotionDetectionTriggerModeId = 3;
 
         private readonly CameraProfileEntity _profile;
         private readonly List<string> _otherProfileNames;
@@ -94,7 +92,7 @@ namespace Home.ViewModels
         /// </summary>
         public bool IsMotionDetectionTriggerMode
         {
-            get { return this._profile.Parameters.TriggerMode != null && this._profile.Parameters.TriggerMode.Id == MotionDetectionTriggerModeId; }
+            get { return this._profile.Parameters.TriggerMode != null && this._profile.Parameters.TriggerMode.Id == WebcamLogic.MotionDetectionTriggerModeId; }
         }
 
         #endregion

@@ -880,7 +880,7 @@ namespace Home.ViewModels
                 vm.GrayVeilHiddenAsked += mainViewModelGrayVeilHidden;
 
                 UcCameraProfileInitializingParam param = new UcCameraProfileInitializingParam();
-                param.MotionDetectionActived = profile.Parameters.TriggerMode.Id == CameraProfileConfigViewModel.MotionDetectionTriggerModeId;
+                param.MotionDetectionActived = profile.Parameters.TriggerMode.Id == WebcamLogic.MotionDetectionTriggerModeId;
                 param.MotionDetectionSensitivityLevel = param.MotionDetectionActived ? profile.Parameters.MotionDetectionSensitivity : 0;
                 param.CaptureSoundActived = !profile.Parameters.IsSoundless;
                 param.SirenSoundActived = profile.Parameters.WithSirenAlarm;
